@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Status : MonoBehaviour {
+
+	public int hp = 100; //The enemy's health
+}
