@@ -155,19 +155,24 @@ public class TerrorBehaviour1 : MonoBehaviour {
 							
 
 		if(moveFlag){
-			if(this.transform.GetComponent<Status>().hp<100){
+			// doCommand chooses run or walk and the speed itself; only a move started elsewhere gets
+			// them here, once, so a walk, a pause or a hit keeps its speed.
+			if(!startaction){
+				startaction=true;
+				if(this.transform.GetComponent<Status>().hp<100){
 				
-				myani.Play ("run");	
+					myani.Play ("run");	
 				
-				moveSpeed=2f; 
-			}else{
+					moveSpeed=2f; 
+				}else{
 				
-				myani.Play("run");	
+					myani.Play("run");	
 				
-				moveSpeed=3f;
-			}			
+					moveSpeed=3f;
+				}			
+			}
 				transform.gameObject.transform.LookAt(waypoints[waypointId].transform);
-				transform.Translate(0,0,2*Time.deltaTime);				
+				transform.Translate(0,0,moveSpeed*Time.deltaTime);				
 				// Within 2 units of a waypoint the enemy stops walking and attacks, aiming at the
 				// next waypoint when it moves again.
 				if(Vector3.Distance (waypoints[waypointId].position, myTransform.position)<2){				
@@ -175,6 +180,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 					shotFirstTime=false;
 					StartCoroutine("AttackPlayer");	
 					moveFlag=false;						
+					startaction=false;
 
 			}
 		
@@ -286,6 +292,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 		}else if(command==5){//death
 			myani.enabled=false;
 			moveFlag=false;
+			StopAllCoroutines();
 			this.enabled=false;
 			return;
 		}else{
@@ -318,6 +325,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 				}
 			}
 
+			startaction=true;
 			moveFlag=true;
 		}
 	}
@@ -371,9 +379,9 @@ public class TerrorBehaviour1 : MonoBehaviour {
 			}
 		}
 		
-		// The speed is saved before being zeroed, so a moving enemy can be told apart after the
-		// reaction.
-		moveSpd=moveSpeed;
+		// A moving enemy's speed is saved before being zeroed, and a standing one saves 0, so a
+		// moving enemy can be told apart after the reaction.
+		moveSpd=moveFlag?moveSpeed:0;
 		if(	animName=="SitdownLookAround"||
 			animName=="Fishing"||
 			animName=="IdleFishing"||
@@ -385,7 +393,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 		}else if(animName=="ShootStand"||
 				 animName=="ShootPos"||
 			     animName=="ShootForward"){
-			if(Random.Range(1,2)==1){
+			if(Random.Range(1,3)==1){
 			GetComponent<Animation>().CrossFade("HittedShootPos");						
 			}else{
 			GetComponent<Animation>().CrossFade("HittedStand");

@@ -58,22 +58,25 @@ public class JobTests {
 		GameManager.Instance.isGameStart = true;
 		Engine.Run(0.04f);
 		Assert.Equal("fire", Playing(scene.guard));
-		Assert.Equal("run", Playing(scene.patrol));
+		Assert.Contains(Playing(scene.patrol), new[] { "run", "walk" });
 		Assert.NotEqual(at, scene.patrol.transform.position);
 	}
 
 	[Fact]
 	public void PatrolRunsToTheChosenPathAndAttacksThere() {
 		StartGameWithout(scene.guard);
+		Vector3 at = scene.patrol.transform.position;
 		Engine.Run(0.1f);
-		Assert.Equal(3, scene.patrol.moveSpeed);
-		scene.patrol.GetComponent<Status>().hp = 90;
+		Assert.Equal(scene.patrol.moveSpeed == 1.5f ? "walk" : "run", Playing(scene.patrol));
+		Assert.Equal(scene.patrol.moveSpeed * 0.1f, Vector3.Distance(at, scene.patrol.transform.position), 3);
 		scene.patrol.SetWaypoints(2);
 		scene.patrol.SetWaypoints(3);
-		Engine.Run(0.02f);
-		Assert.Equal(2, scene.patrol.moveSpeed);
 		RunUntil(() => Playing(scene.patrol) == "fire");
 		Assert.InRange(Vector3.Distance(scene.patrol.attackwaypoints3[0].position, scene.patrol.transform.position), 1.9f, 2);
+		scene.patrol.GetComponent<Status>().hp = 90;
+		scene.patrol.doCommand(0);
+		Engine.Run(0.02f);
+		Assert.Equal(2, scene.patrol.moveSpeed);
 	}
 
 	[Fact]
@@ -125,15 +128,19 @@ public class JobTests {
 
 	[Fact]
 	public void PauseStopsTheAnimatorAndSpeedForItsTime() {
-		StartGameWithout(scene.patrol);
+		StartGameWithout(scene.guard);
 		Engine.Run(0.1f);
-		scene.guard.SetPauseAnimation(1);
+		float speed = scene.patrol.moveSpeed;
+		Vector3 at = scene.patrol.transform.position;
+		scene.patrol.SetPauseAnimation(1);
 		Engine.Run(0.9f);
-		Assert.False(scene.guard.GetComponent<Animator>().enabled);
-		Assert.Equal(0, scene.guard.moveSpeed);
+		Assert.False(scene.patrol.GetComponent<Animator>().enabled);
+		Assert.Equal(0, scene.patrol.moveSpeed);
+		Assert.Equal(at, scene.patrol.transform.position);
 		Engine.Run(0.2f);
-		Assert.True(scene.guard.GetComponent<Animator>().enabled);
-		Assert.Equal(2, scene.guard.moveSpeed);
+		Assert.True(scene.patrol.GetComponent<Animator>().enabled);
+		Assert.Equal(speed, scene.patrol.moveSpeed);
+		Assert.NotEqual(at, scene.patrol.transform.position);
 	}
 
 	[Fact]
@@ -152,16 +159,16 @@ public class JobTests {
 	public void DeathSwitchesTheEnemyOff() {
 		GameManager.Instance.isGameStart = true;
 		Engine.Run(0.5f);
-		scene.patrol.doCommand(5);
-		Assert.False(scene.patrol.enabled);
-		Assert.False(scene.patrol.GetComponent<Animator>().enabled);
-
-		scene.guard.DeadAction();
-		Assert.False(scene.guard.GetComponent<CharacterController>().enabled);
-		Assert.Equal("death", Playing(scene.guard));
-		Assert.True(scene.guard.enabled);
-		Engine.Run(0.6f);
+		scene.guard.doCommand(5);
 		Assert.False(scene.guard.enabled);
+		Assert.False(scene.guard.GetComponent<Animator>().enabled);
+
+		scene.patrol.DeadAction();
+		Assert.False(scene.patrol.GetComponent<CharacterController>().enabled);
+		Assert.Equal("death", Playing(scene.patrol));
+		Assert.True(scene.patrol.enabled);
+		Engine.Run(0.6f);
+		Assert.False(scene.patrol.enabled);
 		int bullets = scene.Bullets();
 		Engine.Run(5);
 		Assert.Equal(bullets, scene.Bullets());
@@ -169,18 +176,19 @@ public class JobTests {
 
 	[Fact]
 	public void HitReactionDependsOnTheStateAndGoesOn() {
-		foreach ((string from, float speed, string hit, string after, float speedAfter) in new[] {
-			("SitdownLookAround", 0f, "HittedSitdown", "SitdownLookAround", 0f),
-			("ShootForward", 0f, "HittedShootPos", "ShootForward", 0f),
-			("Idle", 3f, "HittedStand", "InjuryRun", 2f) }) {
-			scene.guard.GetComponent<Animation>().CrossFade(from);
-			scene.guard.moveSpeed = speed;
-			scene.guard.HittedAction();
-			Assert.Equal(hit, Fading(scene.guard));
-			Assert.Equal(0, scene.guard.moveSpeed);
+		GameManager.Instance.isGameStart = true;
+		Engine.Run(0.1f);
+		foreach ((TerrorBehaviour1 enemy, string from, string hits, string after, float speedAfter) in new[] {
+			(scene.guard, "SitdownLookAround", "HittedSitdown", "SitdownLookAround", 0f),
+			(scene.guard, "ShootForward", "HittedShootPos HittedStand", "ShootForward", 0f),
+			(scene.patrol, "Idle", "HittedStand", "InjuryRun", 2f) }) {
+			enemy.GetComponent<Animation>().CrossFade(from);
+			enemy.HittedAction();
+			Assert.Contains(Fading(enemy), hits.Split(' '));
+			Assert.Equal(0, enemy.moveSpeed);
 			Engine.Run(1);
-			Assert.Equal(after, Fading(scene.guard));
-			Assert.Equal(speedAfter, scene.guard.moveSpeed);
+			Assert.Equal(after, Fading(enemy));
+			Assert.Equal(speedAfter, enemy.moveSpeed);
 		}
 	}
 }
