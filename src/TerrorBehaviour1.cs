@@ -171,7 +171,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 					moveSpeed=3f;
 				}			
 			}
-				transform.gameObject.transform.LookAt(waypoints[waypointId].transform);
+				transform.LookAt(waypoints[waypointId]);
 				transform.Translate(0,0,moveSpeed*Time.deltaTime);				
 				// Within 2 units of a waypoint the enemy stops walking and attacks, aiming at the
 				// next waypoint when it moves again.
@@ -206,7 +206,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
         // The aim point is shifted by a random point inside a sphere of radius shootAccuracy, so
         // 1.5 misses by up to 1.5 units.
         Vector3 tmpPos = target.position + Random.insideUnitSphere * shootAccuracy;
-        GameObject enemyBullet = (GameObject)Instantiate(bullet, shotPos.position, Quaternion.LookRotation(tmpPos - shotPos.position));
+        Instantiate(bullet, shotPos.position, Quaternion.LookRotation(tmpPos - shotPos.position));
 
         Debug.DrawLine(shotPos.position, (tmpPos - shotPos.position).normalized, Color.red);
         RaycastHit hit;
