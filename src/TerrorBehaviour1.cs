@@ -64,7 +64,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
     public GameObject blood; 
 	private Animator myani;
 	private string animName;
-	private float moveSpd;
+	private float speedBeforeHit;
 
 	// Use this for initialization
 	void Start () {
@@ -205,13 +205,13 @@ public class TerrorBehaviour1 : MonoBehaviour {
     IEnumerator ShotAction() {
         // The aim point is shifted by a random point inside a sphere of radius shootAccuracy, so
         // 1.5 misses by up to 1.5 units.
-        Vector3 tmpPos = target.position + Random.insideUnitSphere * shootAccuracy;
-        Instantiate(bullet, shotPos.position, Quaternion.LookRotation(tmpPos - shotPos.position));
+        Vector3 aimPos = target.position + Random.insideUnitSphere * shootAccuracy;
+        Instantiate(bullet, shotPos.position, Quaternion.LookRotation(aimPos - shotPos.position));
 
-        Debug.DrawLine(shotPos.position, (tmpPos - shotPos.position).normalized, Color.red);
+        Debug.DrawLine(shotPos.position, (aimPos - shotPos.position).normalized, Color.red);
         RaycastHit hit;
 
-        if (Physics.Raycast(shotPos.position, (tmpPos - shotPos.position).normalized, out hit, shotRange)) {
+        if (Physics.Raycast(shotPos.position, (aimPos - shotPos.position).normalized, out hit, shotRange)) {
 			// Damage and blood apply only while isAttackPos is set; only a ray hitting the Player
 			// tag costs 10 health.
 			if(GameManager.Instance.isAttackPos){
@@ -237,8 +237,8 @@ public class TerrorBehaviour1 : MonoBehaviour {
         while (target != null) {
             // The target's height is replaced with the enemy's own, so the enemy only turns around
             // the vertical axis.
-            Vector3 vt = new Vector3(target.position.x, myTransform.position.y, target.position.z) ;
-            myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(vt - myTransform.position), rotInterpolation * Time.deltaTime);
+            Vector3 levelTarget = new Vector3(target.position.x, myTransform.position.y, target.position.z) ;
+            myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(levelTarget - myTransform.position), rotInterpolation * Time.deltaTime);
             
 			distance = Vector3.Distance(target.position, myTransform.position);
             
@@ -367,10 +367,10 @@ public class TerrorBehaviour1 : MonoBehaviour {
 	}
 
     public void HittedAction() {
-	    StartCoroutine(HittedAction1());
+	    StartCoroutine(HitReaction());
     }
 
-    IEnumerator HittedAction1() {
+    IEnumerator HitReaction() {
 		// Keeps the name of the last enabled state weighing more than 0.6; if none qualifies,
 		// animName keeps its earlier value.
 		foreach(AnimationState s in GetComponent<Animation>()){
@@ -381,7 +381,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 		
 		// A moving enemy's speed is saved before being zeroed, and a standing one saves 0, so a
 		// moving enemy can be told apart after the reaction.
-		moveSpd=moveFlag?moveSpeed:0;
+		speedBeforeHit=moveFlag?moveSpeed:0;
 		if(	animName=="SitdownLookAround"||
 			animName=="Fishing"||
 			animName=="IdleFishing"||
@@ -412,7 +412,7 @@ public class TerrorBehaviour1 : MonoBehaviour {
 			animName=="Run2"||
 			animName=="Walking"||
 			animName=="Walking2"||
-			animName=="InjuryRun"||moveSpd!=0){
+			animName=="InjuryRun"||speedBeforeHit!=0){
 			
 			GetComponent<Animation>().CrossFade("InjuryRun");
 			moveSpeed=2;			
@@ -429,12 +429,12 @@ public class TerrorBehaviour1 : MonoBehaviour {
 		yield return new WaitForSeconds(0.2f);
 		moveFlag=false;
 		// Two of the four outcomes choose SitdownLookAround, so it plays half the time.
-		int idxx=Random.Range(0,4);
-		if(idxx==0){
+		int lookNo=Random.Range(0,4);
+		if(lookNo==0){
 			GetComponent<Animation>().CrossFade("LookAround2");
-		}else if(idxx==1){
+		}else if(lookNo==1){
 			GetComponent<Animation>().CrossFade("SitdownLookAround");
-		}else if(idxx==2){
+		}else if(lookNo==2){
 			GetComponent<Animation>().CrossFade("SitdownLookAround");
 		}else{
 			GetComponent<Animation>().CrossFade("IdleSitdownOnce");
